@@ -80,6 +80,7 @@ public class InGameSettings : MonoBehaviour {
         }
 
         DontDestroyOnLoad(this.gameObject);
+        _instance = this;
     }
 
 }

@@ -60,8 +60,9 @@ public class StageSettings : MonoBehaviour {
             }
 
             var newSimultaneos = new List<SequenceData.SequenceStep.Location>();
+            var simultaneous = InGameSettings.instance.gameMode == InGameSettings.GameMode.SINGLE ? 1 : simultaneous_onRandom;
 
-            for (int s = 0; s < simultaneous_onRandom; s++)
+            for (int s = 0; s < simultaneous; s++)
             {
                 var randomNumber = Random.Range(0, availablePositions.Count);
                 var location = dic_NumberLocation[availablePositions[randomNumber]];

@@ -36,6 +36,7 @@ public class FluxManager : MonoBehaviour {
     {
         InGameSettings.instance.gameMode = mode;
         InGameSettings.instance.difficulty = difficulty;
+        InGameSettings.instance.playerIndex = 0;
         SceneManager.LoadScene("Ingame");
     }
 
