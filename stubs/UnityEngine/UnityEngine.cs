@@ -226,11 +226,6 @@ namespace UnityEngine
         public static int Range(int min, int max) => System.Random.Shared.Next(min, max);
     }
 
-    public static class Mathf
-    {
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-    }
-
     public record struct Vector3(float x, float y, float z)
     {
         public static Vector3 zero => new Vector3(0, 0, 0);

@@ -45,10 +45,8 @@ public class GridManager : MonoBehaviour {
             newElement.transform.localPosition = Vector3.zero;
             newElement.SetActive(true);
 
-            var callbackI = i;
-
-            var lineCallback = Mathf.FloorToInt((i / (columns*1f)));
-            var columnCallback = columns - (columns - (callbackI - (columns * lineCallback)));
+            var lineCallback = i / columns;
+            var columnCallback = i - columns * lineCallback;
 
             print("l: " + lineCallback + " --- c: " + columnCallback);
 
