@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class InGameManager : MonoBehaviour {
 
-    [UnityEngine.SerializeField]
+    [SerializeField]
     int lifes;
 
     public GameObject dogsRoot;
@@ -47,7 +47,7 @@ public class InGameManager : MonoBehaviour {
 
     protected virtual void Start()
     {
-        gridManager.Setup(3, 4, new GridManager.ElementClickCallback(GridClick));
+        gridManager.Setup(3, 4, GridClick);
     }
 
     void LateUpdate()
